@@ -1,5 +1,3 @@
-using TouchKeyBoard.Models;
-
 namespace TouchKeyBoard
 {
     /// <summary>
@@ -21,4 +19,29 @@ namespace TouchKeyBoard
     public delegate void GetTestModeEventHandler(object sender, GetTestModeEventArgs args);
 
     public delegate void GetIMELangEditableEventHandler(object sender, GetIMELangEditableEventArgs args);
+
+    public delegate void GetClearSpecialKeyWhenHiddenEventHandler(object sender, GetClearSpecialKeyWhenHiddenEventArgs args);
+
+    /// <summary>
+    /// Change handlers pair with the Change events; the args carry the parsed request body.
+    /// </summary>
+    public delegate void ChangeLayoutEventHandler(object sender, ChangeLayoutEventArgs args);
+
+    public delegate void ChangePositionEventHandler(object sender, ChangePositionEventArgs args);
+
+    public delegate void ChangeDisplayModeEventHandler(object sender, ChangeDisplayModeEventArgs args);
+
+    public delegate void ChangeVisibilityEventHandler(object sender, ChangeVisibilityEventArgs args);
+
+    public delegate void ChangeThemeEventHandler(object sender, ChangeThemeEventArgs args);
+
+    public delegate void ChangeLanguageEventHandler(object sender, ChangeLanguageEventArgs args);
+
+    public delegate void ChangeConfigEventHandler(object sender, ChangeConfigEventArgs args);
+
+    public delegate void ChangeTestModeEventHandler(object sender, ChangeTestModeEventArgs args);
+
+    public delegate void ChangeIMELangEditableEventHandler(object sender, ChangeIMELangEditableEventArgs args);
+
+    public delegate void ChangeClearSpecialKeyWhenHiddenEventHandler(object sender, ChangeClearSpecialKeyWhenHiddenEventArgs args);
 }

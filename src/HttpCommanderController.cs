@@ -352,9 +352,9 @@ namespace TouchKeyBoard
             paramData = default(T);
             HttpListenerRequest request = context.Request;
             CommandReply reply = new CommandReply();
-            // This is an exact string match. "application/json; charset=utf-8" is rejected with
-            // code 1 even though it is JSON.
-            if (request.ContentType != "application/json")
+            // Only the media type is compared, so "application/json; charset=utf-8" is JSON too.
+            string mediaType = request.ContentType?.Split(';')[0].Trim();
+            if (mediaType != "application/json")
             {
                 reply.ErrorCode = 1;
                 reply.ErrorString = "Data must be json";

@@ -1,7 +1,5 @@
 using log4net;
 using System.Collections.Concurrent;
-using TouchKeyBoard.ExternalCommander;
-using TouchKeyBoard.PipeString;
 
 namespace TouchKeyBoard
 {

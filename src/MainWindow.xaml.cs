@@ -14,6 +14,9 @@ namespace TouchKeyBoard
         public MainWindow()
         {
             InitializeComponent();
+            // The page registers its messages before the view model sends the first ones.
+            NormalKeyboardPage.Navigate(new TouchKeyBoard.NormalKeyboardPage());
+            DataContext = new MainWindowVM();
         }
 
         protected override void OnSourceInitialized(EventArgs e)

@@ -8,7 +8,6 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using static TouchKeyBoard.CommBaseService;
 
 namespace TouchKeyBoard
 {
@@ -235,6 +234,7 @@ namespace TouchKeyBoard
                 //检查输入框光标是否存在
                 _checkCursorTimer.Interval = 500;  //500ms
                 _checkCursorTimer.Tick += _checkCursorTimer_Tick;
+                _checkCursorTimer.Start();
 
 
                 // Focus events are ignored unless the mode is Auto. Outside test mode, the
