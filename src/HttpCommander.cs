@@ -80,7 +80,7 @@ namespace TouchKeyBoard
             }
             catch (Exception ex)
             {
-                // A malformed JSON body throws in CheckData before any reply is written.
+                // A subscriber that throws leaves the request without a reply.
                 LoggerInstance.Logger.Error($"Request {context.Request.HttpMethod} {context.Request.Url} failed", ex);
                 try
                 {

@@ -344,8 +344,8 @@ namespace TouchKeyBoard
 
         /// <summary>
         /// Parses the request body into T. On failure it writes the error reply itself and returns
-        /// false, leaving paramData at default(T). Error codes: 1 means the content type was wrong,
-        /// 2 means the body parsed to null.
+        /// false, leaving paramData at default(T). Error codes: 1 means the content type was wrong
+        /// or the body did not parse into T, 2 means the body parsed to null.
         /// </summary>
         private bool CheckData<T>(HttpListenerContext context, out T paramData)
         {
@@ -368,8 +368,19 @@ namespace TouchKeyBoard
 
             string jsonText = sr.ReadToEnd();
             // An empty or whitespace body, or the literal null, yields null and so error code 2. A
-            // body with fields unknown to T still parses, and those fields are ignored.
-            paramData = JsonConvert.DeserializeObject<T>(jsonText);
+            // body with fields unknown to T still parses, and those fields are ignored. A body that
+            // is not JSON, or has a field of the wrong type, gets error code 1.
+            try
+            {
+                paramData = JsonConvert.DeserializeObject<T>(jsonText);
+            }
+            catch (JsonException)
+            {
+                reply.ErrorCode = 1;
+                reply.ErrorString = "Data must be json";
+                OutputJson(reply, context);
+                return false;
+            }
             if (paramData == null)
             {
                 reply.ErrorCode = 2;
@@ -390,7 +401,7 @@ namespace TouchKeyBoard
             string jsonString = JsonConvert.SerializeObject(jsonObj);
             response.StatusCode = (int)HttpStatusCode.OK;
             response.StatusDescription = "OK";
-            response.ContentType = "application/json;charset:utf-8;";
+            response.ContentType = "application/json; charset=utf-8";
             byte[] buffer = System.Text.Encoding.UTF8.GetBytes(jsonString);
             // ContentLength64 must be set before the first write. It counts encoded bytes, not
             // characters: "é" is 1 character but 2 UTF-8 bytes.

@@ -125,7 +125,8 @@ namespace TouchKeyBoard.Tests
             Assert.Equal(1, (int)(await Send(HttpMethod.Post, "/keyboard/theme", new StringContent("{\"Theme\":1}", Encoding.UTF8, "text/plain")))["ErrorCode"]);
             Assert.Equal(2, (int)(await Send(HttpMethod.Post, "/keyboard/theme", new StringContent("null", Encoding.UTF8, "application/json")))["ErrorCode"]);
             Assert.Equal(HttpStatusCode.NotFound, (await _client.GetAsync("/keyboard/nothing")).StatusCode);
-            Assert.Equal(HttpStatusCode.InternalServerError, (await _client.PostAsync("/keyboard/theme", new StringContent("{Theme:", Encoding.UTF8, "application/json"))).StatusCode);
+            Assert.Equal(1, (int)(await Send(HttpMethod.Post, "/keyboard/theme", new StringContent("{Theme:", Encoding.UTF8, "application/json")))["ErrorCode"]);
+            Assert.Equal(1, (int)(await Send(HttpMethod.Post, "/keyboard/theme", new StringContent("{\"Theme\":\"Blue\"}", Encoding.UTF8, "application/json")))["ErrorCode"]);
             Assert.False(isRaised);
 
             Assert.Equal(0, (int)(await Send(HttpMethod.Post, "/keyboard/theme", new StringContent("{\"Theme\":1}", Encoding.UTF8, "application/json")))["ErrorCode"]);
