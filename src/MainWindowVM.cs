@@ -311,9 +311,9 @@ namespace TouchKeyBoard
         /// </summary>
         private void RegisterExternalCommandListener(IExternalCommandEvent listener)
         {
-            listener.ChangeLayoutEvent += EventListenner_ChangeLayoutEvent;
+            listener.ChangeLayoutEvent += Listener_ChangeLayoutEvent;
             listener.ChangePositionEvent += Listener_ChangePositionEvent;
-            listener.GetLayoutEvent += Listener_GetPositionEvent;
+            listener.GetLayoutEvent += Listener_GetLayoutEvent;
 
             listener.ChangeDisplayModeEvent += Listener_ChangeDisplayModeEvent;
             listener.GetDisplayModeEvent += Listener_GetDisplayModeEvent;
@@ -496,7 +496,7 @@ namespace TouchKeyBoard
             ChangeAnchorByDisplayMode(currentDisplayMode);
         }
 
-        private void Listener_GetPositionEvent(object sender, GetLayoutEventArgs args)
+        private void Listener_GetLayoutEvent(object sender, GetLayoutEventArgs args)
         {
             // The int casts truncate toward zero. For example, 12.7 becomes 12 and -3.5 becomes
             // -3.
@@ -528,7 +528,7 @@ namespace TouchKeyBoard
         }
             #endregion
 
-        private void EventListenner_ChangeLayoutEvent(object sender, ChangeLayoutEventArgs args)
+        private void Listener_ChangeLayoutEvent(object sender, ChangeLayoutEventArgs args)
         {
             System.Diagnostics.Debug.WriteLine($"x:{args.X}, y:{args.Y}");
             System.Windows.Application.Current.Dispatcher.Invoke(delegate ()
