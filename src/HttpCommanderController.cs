@@ -45,7 +45,6 @@ namespace TouchKeyBoard
         [Route(Method = "get", Path = "/test")]
         public void OnTest(HttpListenerContext context)
         {
-            HttpListenerResponse response = context.Response;
             HttpListenerRequest request = context.Request;
             Console.WriteLine($"Request received from {request.RemoteEndPoint} : {request.Url}");
 

@@ -40,13 +40,13 @@ namespace TouchKeyBoard
             // that window.
             GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<bool>(this, InnerMessageDefine.MSG_ACTIVE_WINDOW, (bool isActive) =>
             {
-                IntPtr handle1 = WinApi.GetForegroundWindow();
+                IntPtr foregroundHandle = WinApi.GetForegroundWindow();
                 this.Activate();
                 WinApi.SwitchKeyboardLayout("00000804");
-                if (handle1 != IntPtr.Zero)
+                if (foregroundHandle != IntPtr.Zero)
                 {
-                    bool isSetSuccess = WinApi.SetForegroundWindow(handle1);
-                    WinApi.SetNoSelectText(handle1);
+                    WinApi.SetForegroundWindow(foregroundHandle);
+                    WinApi.SetNoSelectText(foregroundHandle);
                 }
             });
         }
